@@ -164,7 +164,7 @@ namespace QiiNinja.Core.Utils
         /// Recursive walk: matching files of every subfolder are appended to al as shell items; any
         /// unreadable folder throws out of the whole walk.
         /// </summary>
-        private static void WalkFolder(string folder, ArrayList al, string searchPattern)
+        internal static void WalkFolder(string folder, ArrayList al, string searchPattern)
         {
             string[] files = Directory.GetFiles(folder, searchPattern);
             string[] directories = Directory.GetDirectories(folder);
