@@ -110,7 +110,6 @@ int RegisterHotKey(unsigned long hwnd, int id, unsigned int modifiers, unsigned 
     hotkey_t *hotkey = NULL;
     for (int i = 0; i < MAX_HOTKEYS && !hotkey; i++)
         if (!hotkeys[i].hwnd) hotkey = &hotkeys[i];
-    errno = ERROR_HOTKEY_ALREADY_REGISTERED;
     if (display && hotkey && keysym != NoSymbol)
     {
         hotkey->id = id;
@@ -129,10 +128,10 @@ int RegisterHotKey(unsigned long hwnd, int id, unsigned int modifiers, unsigned 
         {
             hotkey->hwnd = hwnd;
             result = 1;
-            errno = 0;
         }
     }
     pthread_mutex_unlock(&lock);
+    errno = result ? 0 : ERROR_HOTKEY_ALREADY_REGISTERED;
     return result;
 }
 
@@ -140,7 +139,6 @@ int UnregisterHotKey(unsigned long hwnd, int id)
 {
     int result = 0;
     pthread_mutex_lock(&lock);
-    errno = ERROR_HOTKEY_NOT_REGISTERED;
     for (int i = 0; i < MAX_HOTKEYS; i++)
     {
         if (hotkeys[i].hwnd == hwnd && hotkeys[i].id == id && hwnd)
@@ -149,10 +147,10 @@ int UnregisterHotKey(unsigned long hwnd, int id)
             XSync(display, False);
             hotkeys[i].hwnd = 0;
             result = 1;
-            errno = 0;
         }
     }
     pthread_mutex_unlock(&lock);
+    errno = result ? 0 : ERROR_HOTKEY_NOT_REGISTERED;
     return result;
 }
 

@@ -103,10 +103,10 @@ namespace QiiNinja.Core.UI
             {
                 m_DisplayItems.Add(item);
             }
+            m_SelectedItemIndex = DisplayItems.Count > 0 ? CurrentIndex : -1;
             m_DetailsList.Items.Clear();
             m_DetailsList.Items.AddRange(m_DisplayItems.Items.ToArray());
             m_DetailsList.Visible = DisplayItems.Count > 0;
-            m_SelectedItemIndex = DisplayItems.Count > 0 ? CurrentIndex : -1;
             ShowSelection();
         }
 

@@ -42,7 +42,8 @@ namespace QiiNinja.Core.UI
                 storeItem.Checked = store.StoreEnabled;
             }
             menu.MenuItems.Add("-");
-            menu.MenuItems.Add("Hotkey...", (sender, e) => new frmHotkey().ShowDialog());
+            // Opened once the menu has closed: a dialog run from the menu's own click ends at once.
+            menu.MenuItems.Add("Hotkey...", (sender, e) => BeginInvoke(new MethodInvoker(() => new frmHotkey().ShowDialog())));
             menu.MenuItems.Add("Exit", (sender, e) =>
             {
                 m_NotifyIcon.Visible = false;

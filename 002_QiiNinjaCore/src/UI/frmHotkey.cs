@@ -25,17 +25,11 @@ namespace QiiNinja.Core.UI
             ok.Text = "OK";
             ok.DialogResult = DialogResult.OK;
             ok.Location = new Point(90, 55);
-            ok.Click += (sender, e) =>
-            {
-                ApplicationEnvironment.Settings.HotKey = m_HotKey;
-                ApplicationEnvironment.Settings.Save();
-            };
             Button cancel = new Button();
             cancel.Text = "Cancel";
             cancel.DialogResult = DialogResult.Cancel;
             cancel.Location = new Point(175, 55);
             Controls.AddRange(new Control[] { m_KeysLabel, ok, cancel });
-            AcceptButton = ok;
             Hotkey.ReleaseHotkeyTemporarly();
         }
 
@@ -55,6 +49,11 @@ namespace QiiNinja.Core.UI
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            if (DialogResult == DialogResult.OK)
+            {
+                ApplicationEnvironment.Settings.HotKey = m_HotKey;
+                ApplicationEnvironment.Settings.Save();
+            }
             Hotkey.AcquireHotkeyAgain();
             base.OnFormClosed(e);
         }
