@@ -12,7 +12,7 @@ namespace QiiNinja.Core.UI
     {
         private const int WM_HOTKEY = 0x0312;
         private static frmHidden m_Instance;
-        private NotifyIcon m_NotifyIcon = new NotifyIcon();
+        internal NotifyIcon m_NotifyIcon = new NotifyIcon();
         private UIManager m_Manager;
 
         public static frmHidden GetInstance()
