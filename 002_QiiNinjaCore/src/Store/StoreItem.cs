@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QiiNinja.Base;
-using QiiNinja.Core.Ranking;
 using QiiNinja.Core.Utils;
 
 namespace QiiNinja.Core.Store
@@ -8,35 +7,15 @@ namespace QiiNinja.Core.Store
     /// <summary>
     /// A scanner's subject as an item of its store, with the actions that can run on it.
     /// </summary>
-    internal class StoreItem : IStoreItem, ISearchable
+    internal class StoreItem : SearchableObject, IStoreItem
     {
         private ISubject m_Subject;
         private List<IAction> m_Actions = new List<IAction>();
 
-        public StoreItem(ISubject subject)
+        public StoreItem(ISubject subject) : base(subject)
         {
             m_Subject = subject;
         }
-
-        public string Name
-        {
-            get { return m_Subject.Name; }
-        }
-
-        public string Description
-        {
-            get { return m_Subject.Description; }
-        }
-
-        public string Icon
-        {
-            get { return m_Subject.Icon; }
-            set { m_Subject.Icon = value; }
-        }
-
-        public double Rank { get; set; }
-
-        public MutableIndexSet HitMask { get; set; }
 
         public IStore Store { get; set; }
 

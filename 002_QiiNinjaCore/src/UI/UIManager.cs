@@ -146,38 +146,13 @@ namespace QiiNinja.Core.UI
     /// <summary>
     /// An action as a line of the second slot.
     /// </summary>
-    internal class ActionItem : ISearchable
+    internal class ActionItem : SearchableObject
     {
-        private IAction m_Action;
-
-        public ActionItem(IAction action)
+        public ActionItem(IAction action) : base(action)
         {
-            m_Action = action;
+            Action = action;
         }
 
-        public IAction Action
-        {
-            get { return m_Action; }
-        }
-
-        public string Name
-        {
-            get { return m_Action.Name; }
-        }
-
-        public string Description
-        {
-            get { return m_Action.Description; }
-        }
-
-        public string Icon
-        {
-            get { return m_Action.Icon; }
-            set { m_Action.Icon = value; }
-        }
-
-        public double Rank { get; set; }
-
-        public MutableIndexSet HitMask { get; set; }
+        public IAction Action { get; private set; }
     }
 }
