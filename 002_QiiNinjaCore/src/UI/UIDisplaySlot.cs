@@ -99,10 +99,8 @@ namespace QiiNinja.Core.UI
         {
             m_SearchKey = SearchKey;
             m_DisplayItems = new SortedDisplayItemList();
-            foreach (ISearchable item in DisplayItems)
-            {
-                m_DisplayItems.Add(item);
-            }
+            // The items come from a SortedDisplayItemList, already best first.
+            m_DisplayItems.Items.AddRange(DisplayItems);
             m_SelectedItemIndex = DisplayItems.Count > 0 ? CurrentIndex : -1;
             m_DetailsList.Items.Clear();
             m_DetailsList.Items.AddRange(m_DisplayItems.Items.ToArray());
@@ -176,10 +174,11 @@ namespace QiiNinja.Core.UI
             StringFormat format = new StringFormat(StringFormat.GenericTypographic);
             format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
             string text = DisplayText;
+            MutableIndexSet hitMask = HitMask;
             float x = 40;
             for (int i = 0; i < text.Length; i++)
             {
-                bool hit = HitMask != null && HitMask.Contains(i);
+                bool hit = hitMask != null && hitMask.Contains(i);
                 Font font = hit ? m_HitFont : Font;
                 string letter = text[i].ToString();
                 e.Graphics.DrawString(letter, font, hit ? Brushes.OrangeRed : Brushes.Black, x, 10, format);
