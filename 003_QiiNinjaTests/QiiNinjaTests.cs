@@ -156,6 +156,7 @@ namespace QiiNinja.Tests
             Assert.Equal("Ninja Plugin", Names(slot).First());
             Type(launcher, "zzz");
             Assert.Empty(Names(slot));
+            Assert.Null(ShellUtils.LoadImageForFile(Path.Combine(Root, "missing.lnk")));
             stores.Find(store => store.StoreName == "Start Menu").StoreEnabled = false;
             Type(launcher, "s");
             Assert.Equal(new[] { "Search" }, Names(slot));

@@ -1,8 +1,8 @@
 /* Stand-in for the Windows DLLs that QiiNinja calls through DllImport, which this machine lacks:
- * user32 (RegisterHotKey, UnregisterHotKey on X11), kernel32 (CreateMutex, ReleaseMutex,
- * SetLastError), shfolder (SHGetFolderPath) and shell32 (SHGetFileInfo). The build compiles it
- * once for each of those names. Errors are reported through errno, which Mono keeps as the last
- * Win32 error. */
+ * user32 (RegisterHotKey, UnregisterHotKey on X11, DestroyIcon), kernel32 (CreateMutex,
+ * ReleaseMutex, CloseHandle, SetLastError), shfolder (SHGetFolderPath) and shell32
+ * (SHGetFileInfo). The build compiles it once for each of those names. Errors are reported
+ * through errno, which Mono keeps as the last Win32 error. */
 #include <X11/Xlib.h>
 #include <X11/keysym.h>
 #include <errno.h>
@@ -168,11 +168,17 @@ void *CreateMutex(void *attributes, int initial_owner, const char *name)
     return (void *)(long)(fd + 1);
 }
 
+/* Ownership is not modelled: the name stays taken until its handle is closed. */
 int ReleaseMutex(void *mutex)
 {
-    int fd = (int)(long)mutex - 1;
     errno = 0;
-    return flock(fd, LOCK_UN) == 0 && close(fd) == 0;
+    return 1;
+}
+
+int CloseHandle(void *handle)
+{
+    errno = 0;
+    return close((int)(long)handle - 1) == 0;
 }
 
 void SetLastError(unsigned int code)
@@ -194,6 +200,7 @@ int SHGetFolderPath(void *owner, int folder, void *token, int flags, char *path)
 
 typedef struct { void *icon; } file_info_t;
 extern int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, void *scan0, void **bitmap);
+extern int GdipDisposeImage(void *image);
 
 /* Under Mono an icon handle is a GDI+ bitmap: an existing path gets a blank 32x32 one. */
 void *SHGetFileInfo(const char *path, unsigned int attributes, file_info_t *info, unsigned int size, unsigned int flags)
@@ -205,4 +212,9 @@ void *SHGetFileInfo(const char *path, unsigned int attributes, file_info_t *info
         return NULL;
     info->icon = bitmap;
     return (void *)1;
+}
+
+int DestroyIcon(void *icon)
+{
+    return GdipDisposeImage(icon) == 0;
 }

@@ -26,8 +26,8 @@ namespace QiiNinja.Core.Utils
     }
 
     /// <summary>
-    /// Releases ownership only when the finalizer runs, so the mutex is held as long as this object
-    /// stays reachable.
+    /// Releases ownership and closes the handle only when the finalizer runs, so the mutex is held
+    /// as long as this object stays reachable.
     /// </summary>
     ~LimitSingleInstance()
     {
@@ -35,6 +35,7 @@ namespace QiiNinja.Core.Utils
       {
         LimitSingleInstance.SetLastError(0);
         LimitSingleInstance.ReleaseMutex(m_hMutex);
+        LimitSingleInstance.CloseHandle(m_hMutex);
         m_hMutex = IntPtr.Zero;
         m_LastWin32Error = Marshal.GetLastWin32Error();
       }
@@ -50,6 +51,9 @@ namespace QiiNinja.Core.Utils
 
     [DllImport("kernel32.dll", SetLastError = true)]
     public static extern bool ReleaseMutex(IntPtr hMutex);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    static extern bool CloseHandle(IntPtr hObject);
 
     [DllImport("kernel32.dll")]
     static extern void SetLastError(uint dwErrCode);

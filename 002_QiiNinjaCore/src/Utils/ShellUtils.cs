@@ -62,8 +62,8 @@ namespace QiiNinja.Core.Utils
         }
 
         /// <summary>
-        /// Returns null when the shell gives no info for the path; otherwise the Icon wraps the
-        /// handle the shell returned.
+        /// Returns null when the shell gives no info for the path; otherwise the Icon is a copy that
+        /// owns its handle, and the one the shell returned is destroyed.
         /// </summary>
         public static Icon LoadImage(string path)
         {
@@ -74,35 +74,43 @@ namespace QiiNinja.Core.Utils
             {
                 return null;
             }
-            Icon icon = Icon.FromHandle(shinfo.hIcon);
+            Icon icon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
+            Win32.DestroyIcon(shinfo.hIcon);
             return icon;
         }
 
         /// <summary>
-        /// With SHGFI_PIDL the path argument is read as an item ID list rather than a file path.
+        /// The path may be a parsing name such as a Control Panel item's; it is passed as a string,
+        /// not as an item ID list.
         /// </summary>
         public static Icon LoadImageForControlPanel(string path)
         {
             IntPtr result;
             SHFILEINFO shinfo = new SHFILEINFO();
-            result = Win32.SHGetFileInfo(path, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON | Win32.SHGFI_PIDL);
+            result = Win32.SHGetFileInfo(path, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON);
             if (result == IntPtr.Zero)
             {
                 return null;
             }
-            Icon icon = Icon.FromHandle(shinfo.hIcon);
+            Icon icon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
+            Win32.DestroyIcon(shinfo.hIcon);
             return icon;
         }
 
         /// <summary>
-        /// Unlike LoadImage, the result is not checked, so a failed lookup reaches Icon.FromHandle
-        /// with a zero handle.
+        /// Like LoadImage, returns null when the shell gives no info for the path.
         /// </summary>
         public static Icon LoadImageForFile(string path)
         {
+            IntPtr result;
             SHFILEINFO shinfo = new SHFILEINFO();
-            Win32.SHGetFileInfo(path, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON);
-            Icon icon = Icon.FromHandle(shinfo.hIcon);
+            result = Win32.SHGetFileInfo(path, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON);
+            if (result == IntPtr.Zero)
+            {
+                return null;
+            }
+            Icon icon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
+            Win32.DestroyIcon(shinfo.hIcon);
             return icon;
         }
 
@@ -241,14 +249,14 @@ namespace QiiNinja.Core.Utils
         public const uint SHGFI_SMALLICON = 0x000000001;
         public const uint SHGFI_PIDL = 0x000000008;
 
-        [DllImport("shell32.dll")]
+        [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr SHGetFileInfo(string pszPath,
                                                     uint dwFileAttributes,
                                                     ref SHFILEINFO psfi,
                                                     uint cbSizeFileInfo,
                                                     uint uFlags);
 
-        [DllImport("shell32.dll")]
+        [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr ShellExecute(
                                                   IntPtr hwnd,
                                                   string lpOperation,
@@ -257,6 +265,9 @@ namespace QiiNinja.Core.Utils
                                                   string lpDirectory,
                                                   ShowCommands nShowCmd
                                                 );
+
+        [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
     }
 
     public enum ShellFolderSpecialConstants
