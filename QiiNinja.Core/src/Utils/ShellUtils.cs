@@ -28,9 +28,9 @@ namespace QiiNinja.Core.Utils
         static ShellUtils()
         {
             shell = new Shell32.ShellClass();
-            // Namespace 0 is the desktop root, which ParseName in GetFolderItemFromFile resolves
+            // The desktop root is the namespace that ParseName in GetFolderItemFromFile resolves
             // full paths against.
-            desktopFolder = shell.NameSpace(0);
+            desktopFolder = shell.NameSpace((int)ShellFolderSpecialConstants.ssfDESKTOP);
             folderStartMenu = GetSpecialFolder(ShellFolderSpecialConstants.ssfSTARTMENU);
             folderCommonStartMenu = GetSpecialFolder(ShellFolderSpecialConstants.ssfCOMMONSTARTMENU);
             folderSystem = GetSpecialFolder(ShellFolderSpecialConstants.ssfSYSTEM);
@@ -47,8 +47,7 @@ namespace QiiNinja.Core.Utils
             // 260 characters is the classic MAX_PATH, the buffer size SHGetFolderPath expects.
             StringBuilder path = new StringBuilder(260);
             SHGetFolderPath(IntPtr.Zero, (int)folder, IntPtr.Zero, 0, path);
-            string folderPath = path.ToString();
-            return folderPath;
+            return path.ToString();
         }
 
         public static Shell32.Folder ShellNamespace(object vDir)
@@ -169,29 +168,26 @@ namespace QiiNinja.Core.Utils
         }
 
         /// <summary>
-        /// Recursive walk: matching files of every subfolder are appended to al as shell items; any
-        /// unreadable folder throws out of the whole walk.
+        /// Recursive walk: matching files of every subfolder are appended to folderItems as shell
+        /// items; any unreadable folder throws out of the whole walk.
         /// </summary>
-        internal static void WalkFolder(string folder, ArrayList al, string searchPattern)
+        internal static void WalkFolder(string folder, ArrayList folderItems, string searchPattern)
         {
             string[] files = Directory.GetFiles(folder, searchPattern);
             string[] directories = Directory.GetDirectories(folder);
-            Shell32.FolderItem folderItem;
             foreach (string file in files)
             {
-                folderItem = GetFolderItemFromFile(file);
-                al.Add(folderItem);
+                folderItems.Add(GetFolderItemFromFile(file));
             }
             foreach (string directory in directories)
             {
-                WalkFolder(directory, al, searchPattern);
+                WalkFolder(directory, folderItems, searchPattern);
             }
         }
 
         public static Shell32.FolderItem GetFolderItemFromFile(string fileName)
         {
-            Shell32.FolderItem folderItem = desktopFolder.ParseName(fileName);
-            return folderItem;
+            return desktopFolder.ParseName(fileName);
         }
     }
 
