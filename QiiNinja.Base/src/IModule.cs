@@ -10,6 +10,6 @@ namespace QiiNinja.Base
 		/// <summary>
 		/// Returns an array of types. The contract leaves the contents open.
 		/// </summary>
-		System.Type[] ImplementedTypeList();
+		Type[] ImplementedTypeList();
 	}
 }

@@ -10,6 +10,6 @@ namespace QiiNinja.Base
 		/// <summary>
 		/// Build a List of Actions on this Subject!
 		/// </summary>
-		System.Collections.Generic.List<IAction> GetListOfActions();
+		List<IAction> GetListOfActions();
 	}
 }
