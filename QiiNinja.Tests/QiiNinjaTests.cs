@@ -18,7 +18,7 @@ using Xunit;
 namespace QiiNinja.Tests
 {
     /// <summary>
-    /// QiiNinja's jobs, through the classes as Program joins them, on a scratch HOME holding a
+    /// What QiiNinja does, through the classes as Program joins them, on a scratch HOME holding a
     /// "Start Menu" and "Favorites". Needs an X display (xvfb-run) and xdotool.
     /// </summary>
     public class QiiNinjaTests
