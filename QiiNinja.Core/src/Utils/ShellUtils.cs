@@ -79,38 +79,20 @@ namespace QiiNinja.Core.Utils
         }
 
         /// <summary>
-        /// The path may be a parsing name such as a Control Panel item's; it is passed as a string,
-        /// not as an item ID list.
+        /// The same lookup as LoadImage; the path may be a parsing name such as a Control Panel
+        /// item's, passed as a string, not as an item ID list.
         /// </summary>
         public static Icon LoadImageForControlPanel(string path)
         {
-            IntPtr result;
-            SHFILEINFO shinfo = new SHFILEINFO();
-            result = Win32.SHGetFileInfo(path, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON);
-            if (result == IntPtr.Zero)
-            {
-                return null;
-            }
-            Icon icon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
-            Win32.DestroyIcon(shinfo.hIcon);
-            return icon;
+            return LoadImage(path);
         }
 
         /// <summary>
-        /// Like LoadImage, returns null when the shell gives no info for the path.
+        /// The same lookup as LoadImage: null when the shell gives no info for the path.
         /// </summary>
         public static Icon LoadImageForFile(string path)
         {
-            IntPtr result;
-            SHFILEINFO shinfo = new SHFILEINFO();
-            result = Win32.SHGetFileInfo(path, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), Win32.SHGFI_ICON);
-            if (result == IntPtr.Zero)
-            {
-                return null;
-            }
-            Icon icon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone();
-            Win32.DestroyIcon(shinfo.hIcon);
-            return icon;
+            return LoadImage(path);
         }
 
         /// <summary>
